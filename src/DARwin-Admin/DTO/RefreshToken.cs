@@ -1,0 +1,8 @@
+namespace DARwinAdmin.DTO
+{
+    public class RefreshToken
+    {
+        public string Token { get; set; }
+
+    }
+}

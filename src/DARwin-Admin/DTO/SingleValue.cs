@@ -1,0 +1,7 @@
+namespace DARwinAdmin.DTO
+{
+    public class SingleValue<T>
+    {
+        public T Value { get; set; }        
+    }
+}

@@ -1,0 +1,4 @@
+namespace DARwinAdmin.Responses
+{
+    public record MessageResponse(bool SuccessFlag, string? Message = null);
+}

@@ -1,0 +1,20 @@
+using System.Reflection;
+
+namespace DARwinAdmin.Util
+{
+    public class Versioning
+    {
+        /// <summary>
+        /// Gets the version number of the executing assembly
+        /// </summary>
+        /// <returns></returns>
+        public static string GetVersion()
+        {
+            if (!string.IsNullOrWhiteSpace(System.Reflection.Assembly.GetExecutingAssembly().GetName().Version!.ToString()))
+                return System.Reflection.Assembly.GetExecutingAssembly().GetName().Version!.ToString();
+
+            return "0.0.0.dev";
+        }
+
+    }
+}
