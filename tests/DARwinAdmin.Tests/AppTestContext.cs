@@ -41,9 +41,9 @@ public abstract class AppTestContext : BunitContext
             new Claim(ClaimTypes.Name, userName)
         }));
 
-    protected void SignIn(string accessToken = "") =>
+    protected void SignIn(string? accessToken = null) =>
         Services.GetRequiredService<ILocalStorageService>()
-            .SetItemAsync("user-session", new UserSession { AccessToken = accessToken == "" ? AccessToken("admin") : accessToken, RefreshToken = "refresh-1" })
+            .SetItemAsync("user-session", new UserSession { AccessToken = accessToken ?? AccessToken("admin"), RefreshToken = "refresh-1" })
             .AsTask().Wait();
 
     protected UserSession? StoredSession() =>
