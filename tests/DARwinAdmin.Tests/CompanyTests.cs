@@ -66,4 +66,17 @@ public class CompanyTests : AppTestContext
         cut.WaitForAssertion(() => Assert.Equal("The company could not be saved.", cut.Find("#message").TextContent));
         Assert.Equal("http://localhost/", Navigation.Uri);
     }
+
+    [Fact]
+    public void ErrorAnswersListNoCompaniesAndLeaveTheEditPage()
+    {
+        Api.Answer("GET /api/Company/GetAllCompanies", new { title = "Server error" }, HttpStatusCode.InternalServerError);
+        var list = Render<Companies>();
+        list.WaitForAssertion(() => Assert.Contains("/company/add", list.Markup));
+        Assert.Empty(list.FindAll("li"));
+
+        var edit = Render<CompanyEdit>(p => p.Add(c => c.Id, 9));
+
+        edit.WaitForAssertion(() => Assert.Equal("http://localhost/companies", Navigation.Uri));
+    }
 }

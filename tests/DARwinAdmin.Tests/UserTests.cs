@@ -1,3 +1,4 @@
+using System.Net;
 using Bunit;
 using DARwinAdmin.Pages.User;
 
@@ -69,5 +70,18 @@ public class UserTests : AppTestContext
         cut.WaitForAssertion(() => Assert.Equal("http://localhost/users", Navigation.Uri));
         Assert.StartsWith("userId=5&firstName=Bob&lastName=L&email=&companyId=2&username=bob&password=&isTrial=False&active=False&",
             Api.BodyOf("/api/User/EditUser"));
+    }
+
+    [Fact]
+    public void ErrorAnswersListNoUsersAndLeaveTheEditPage()
+    {
+        Api.Answer("GET /api/User/GetAllUsers", new { title = "Server error" }, HttpStatusCode.InternalServerError);
+        var list = Render<Users>();
+        list.WaitForAssertion(() => Assert.Contains("/users/add", list.Markup));
+        Assert.Empty(list.FindAll("li"));
+
+        var edit = Render<UserEdit>(p => p.Add(c => c.UserId, 9).Add(c => c.CompanyId, 1));
+
+        edit.WaitForAssertion(() => Assert.Equal("http://localhost/users", Navigation.Uri));
     }
 }

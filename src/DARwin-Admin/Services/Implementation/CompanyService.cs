@@ -19,6 +19,8 @@ namespace DARwinAdmin.Services.Implementation
         {
             var httpClient = await httpClientFactory.GetAuthorizedClient();
             var response = await httpClient.GetAsync($"{CompanyUrl}/GetAllCompanies");
+            if (!response.IsSuccessStatusCode)
+                return new List<CompanyDTO>();
             var content = await response.Content.ReadAsStringAsync();
 
             return JsonSerializer.Deserialize<List<CompanyDTO>>(content, _serializerOptions)!;
@@ -29,6 +31,8 @@ namespace DARwinAdmin.Services.Implementation
         {
             var httpClient = await httpClientFactory.GetAuthorizedClient();
             var response = await httpClient.GetAsync($"{CompanyUrl}/GetCompany/{companyId}");
+            if (!response.IsSuccessStatusCode)
+                return null;
             var content = await response.Content.ReadAsStringAsync();
 
             return JsonSerializer.Deserialize<CompanyDTO>(content, _serializerOptions);

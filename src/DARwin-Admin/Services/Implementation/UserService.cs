@@ -20,6 +20,8 @@ namespace DARwinAdmin.Services.Implementation
         {
             var httpClient = await httpClientFactory.GetAuthorizedClient();
             var response = await httpClient.GetAsync($"{UserUrl}/GetAllUsers");
+            if (!response.IsSuccessStatusCode)
+                return new List<UserDTO>();
             var content = await response.Content.ReadAsStringAsync();
 
             return JsonSerializer.Deserialize<List<UserDTO>>(content, _serializerOptions)!;
@@ -29,6 +31,8 @@ namespace DARwinAdmin.Services.Implementation
         {
             var httpClient = await httpClientFactory.GetAuthorizedClient();
             var response = await httpClient.GetAsync($"{UserUrl}/GetUser/{userId}");
+            if (!response.IsSuccessStatusCode)
+                return null;
             var content = await response.Content.ReadAsStringAsync();
 
             return JsonSerializer.Deserialize<UserDTO>(content, _serializerOptions);

@@ -18,7 +18,14 @@ public partial class CompanyEdit : Components.AuthorizedPage
     {
         await base.OnInitializedAsync();
         if (Id.HasValue)
-            CompanyModel = await CompanyService.GetCompany(Id.Value);
+        {
+            // A company that can't be loaded isn't shown as an empty form, which a save would write over it.
+            var company = await CompanyService.GetCompany(Id.Value);
+            if (company is null)
+                NavManager.NavigateTo("/companies");
+            else
+                CompanyModel = company;
+        }
     }
 
     private async Task SaveClicked()

@@ -23,7 +23,13 @@ public partial class UserEdit : Components.AuthorizedPage
         await base.OnInitializedAsync();
         AllCompanies = await CompanyService.GetAllCompanies();
         if (UserId.HasValue)
-            UserModel = await UserService.GetUser(UserId.Value);
+        {
+            var user = await UserService.GetUser(UserId.Value);
+            if (user is null)
+                NavManager.NavigateTo("/users");
+            else
+                UserModel = user;
+        }
     }
 
     private async Task SaveClicked()
