@@ -28,8 +28,8 @@ namespace DARwinAdmin.Util
             var result = await base.SendAsync(request, cancellationToken);
             if (result.StatusCode == HttpStatusCode.Unauthorized)
             {
-                var stringToken = await localStorageService.GetItemAsync<UserSession>("user-session");
-                if (stringToken == null)
+                var session = await localStorageService.GetItemAsync<UserSession>("user-session");
+                if (session == null)
                     return result;
 
 
@@ -42,12 +42,12 @@ namespace DARwinAdmin.Util
                 if (string.IsNullOrEmpty(authorizationHeader))
                 {
                     request.Headers.Authorization
-                        = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", stringToken.AccessToken);
+                        = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", session.AccessToken);
 
                     return await base.SendAsync(request, cancellationToken);
                 }
 
-                var newAccessToken = await GetNewAccessToken(stringToken.RefreshToken);
+                var newAccessToken = await GetNewAccessToken(session.RefreshToken);
                 if (string.IsNullOrEmpty(newAccessToken))
                     return result;
 

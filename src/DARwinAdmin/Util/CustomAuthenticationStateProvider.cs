@@ -19,13 +19,13 @@ namespace DARwinAdmin.Util
 
         public override async Task<AuthenticationState> GetAuthenticationStateAsync()
         {
-            var stringToken = await localStorageService
+            var session = await localStorageService
                 .GetItemAsync<UserSession>("user-session");
 
-            if (stringToken is null)
+            if (session is null)
                 return new AuthenticationState(anonymous);
 
-            var claims = GetClaimsFromToken(stringToken.AccessToken);
+            var claims = GetClaimsFromToken(session.AccessToken);
             if (claims.Count == 0)
                 return new AuthenticationState(anonymous);
 
