@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
+using Microsoft.AspNetCore.Components.Rendering;
 
 namespace DARwinAdmin.Components
 {
@@ -11,7 +12,7 @@ namespace DARwinAdmin.Components
         [Inject] AuthenticationStateProvider AuthStateProvider { get; set; }
         [Inject] NavigationManager NavManager { get; set; }
 
-        protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
         }
 

@@ -1,5 +1,6 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
+using Microsoft.AspNetCore.Components.Rendering;
 
 namespace DARwinAdmin.Layout
 {
@@ -7,9 +8,9 @@ namespace DARwinAdmin.Layout
     {
         [Inject] AuthenticationStateProvider AuthStateProvider { get; set; }
         [Inject] NavigationManager NavManager { get; set; }
-        protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            __builder.AddContent(0, Body);
+            builder.AddContent(0, Body);
         }
     }
     public class RedirectToLogin : ComponentBase
@@ -17,7 +18,7 @@ namespace DARwinAdmin.Layout
         [Inject] AuthenticationStateProvider AuthStateProvider { get; set; }
         [Inject] NavigationManager NavManager { get; set; }
 
-        protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
         }
     }
