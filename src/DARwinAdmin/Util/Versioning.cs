@@ -10,8 +10,8 @@ namespace DARwinAdmin.Util
         /// <returns></returns>
         public static string GetVersion()
         {
-            if (!string.IsNullOrWhiteSpace(System.Reflection.Assembly.GetExecutingAssembly().GetName().Version!.ToString()))
-                return System.Reflection.Assembly.GetExecutingAssembly().GetName().Version!.ToString();
+            if (!string.IsNullOrWhiteSpace(Assembly.GetExecutingAssembly().GetName().Version!.ToString()))
+                return Assembly.GetExecutingAssembly().GetName().Version!.ToString();
 
             return "0.0.0.dev";
         }

@@ -23,9 +23,9 @@ public partial class Users : Components.AuthorizedPage
     [Inject] private AuthenticationStateProvider AuthStateProvider { get; set; } = default!; 
     [Inject] private NavigationManager NavManager { get; set; } = default!;
 
-    private List<DARwinAdmin.DTO.CompanyDTO> AllCompanies = new List<CompanyDTO>();
-    private List<DARwinAdmin.DTO.UserDTO> AllUsers = new List<UserDTO>();
-    private List<DARwinAdmin.DTO.UserDTO> FilteredUsers = new List<UserDTO>();
+    private List<CompanyDTO> AllCompanies = new List<CompanyDTO>();
+    private List<UserDTO> AllUsers = new List<UserDTO>();
+    private List<UserDTO> FilteredUsers = new List<UserDTO>();
     private string searchValue = string.Empty;
     private bool showInactive {get;set; }
 
