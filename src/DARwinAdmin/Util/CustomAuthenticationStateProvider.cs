@@ -74,8 +74,7 @@ namespace DARwinAdmin.Util
                 return new ClaimsPrincipal();
 
             var identity = new ClaimsIdentity(claims, "jwtAuth");
-            var user = new ClaimsPrincipal(identity);
-            return user;
+            return new ClaimsPrincipal(identity);
         }
 
     }

@@ -21,14 +21,14 @@ namespace DARwinAdmin.Services.Implementation
 
         public async Task<LoginResponse> LoginAsync(LoginDTO user)
         {
-            var HttpClient = httpClientFactory.GetPublicClient();
-            HttpClient.Timeout = TimeSpan.FromSeconds(10);
+            var httpClient = httpClientFactory.GetPublicClient();
+            httpClient.Timeout = TimeSpan.FromSeconds(10);
 
             try
             {
                 var UrlExtended = AuthUrl + "/login";
 
-                var Response = await HttpClient
+                var Response = await httpClient
                      .PostAsJsonAsync(UrlExtended, user);
 
                 if (!Response.IsSuccessStatusCode)
@@ -37,8 +37,7 @@ namespace DARwinAdmin.Services.Implementation
                 }
                 else
                 {
-                    var Result = await Response.Content.ReadFromJsonAsync<LoginResponse>();
-                    return Result;
+                    return await Response.Content.ReadFromJsonAsync<LoginResponse>();
                 }
             }
             catch
@@ -54,8 +53,7 @@ namespace DARwinAdmin.Services.Implementation
             if (!result.IsSuccessStatusCode)
                 return new LoginResponse(false, "Error occured");
             
-            var response = await result.Content.ReadFromJsonAsync<LoginResponse>();
-            return response;
+            return await result.Content.ReadFromJsonAsync<LoginResponse>();
         }
 
         public async Task LogoutAsync()
